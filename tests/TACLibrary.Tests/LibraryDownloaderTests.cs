@@ -79,5 +79,16 @@ namespace TACLibrary.Tests
 			var error = Assert.Throws<WebException>(() => new LibraryDownloader().GetFileInfosByTypes("tac_array_config"));
 			Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)error.Response).StatusCode);
 		}
+
+		[Fact]
+		public void EnabledProxyIsUsed()
+		{
+			TestEnvironment.UseNetAffx("tester@example.com");
+			ConfigService.Instance.SetConfigValue("ProxyAddress", "127.0.0.1", "Proxy");
+			ConfigService.Instance.SetConfigValue("ProxyPort", TestEnvironment.FreePort().ToString(), "Proxy");
+			ConfigService.Instance.SetConfigValue("ProxyEnable", true, "Proxy");
+
+			Assert.Throws<WebException>(() => new LibraryDownloader().GetFileInfosByTypes("tac_array_config"));
+		}
 	}
 }

@@ -25,12 +25,18 @@ namespace TACLibrary.Tests
 
 		private static readonly Lazy<string> _netAffxUrl = new Lazy<string>(StartNetAffx);
 
-		private static string StartNetAffx()
+		public static int FreePort()
 		{
 			var free = new TcpListener(IPAddress.Loopback, 0);
 			free.Start();
 			var port = ((IPEndPoint)free.LocalEndpoint).Port;
 			free.Stop();
+			return port;
+		}
+
+		private static string StartNetAffx()
+		{
+			var port = FreePort();
 			new Thread(() => NetAffx.Program.Main(new[] { Path.Combine(AppContext.BaseDirectory, "Library"), port.ToString() })) { IsBackground = true }.Start();
 			for (var i = 0; i < 50; i++)
 			{
@@ -49,6 +55,7 @@ namespace TACLibrary.Tests
 
 		public static void UseNetAffx(string user)
 		{
+			ConfigService.Instance.SetConfigValue("ProxyEnable", false, "Proxy");
 			ConfigService.Instance.SetConfigValue("NetAffxUrl", _netAffxUrl.Value, "NetAffx");
 			ConfigService.Instance.SetConfigValue("NetAffxUser", user, "NetAffx");
 			ConfigService.Instance.SetConfigValue("NetAffxPassword", Utils.Encrypt("password"), "NetAffx");
