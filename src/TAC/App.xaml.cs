@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace TAC
+{
+	public partial class App : Application
+	{
+	}
+}

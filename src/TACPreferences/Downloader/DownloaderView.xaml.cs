@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace TACPreferences.Downloader
+{
+	public partial class DownloaderView : UserControl
+	{
+		public DownloaderView()
+		{
+			this.InitializeComponent();
+		}
+	}
+}

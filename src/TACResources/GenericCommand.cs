@@ -1,0 +1,57 @@
+using System;
+using System.Windows.Input;
+
+namespace TACResources
+{
+	public class GenericCommand : ICommand
+	{
+		private readonly Action _execute;
+
+		public event EventHandler CanExecuteChanged
+		{
+			add { }
+			remove { }
+		}
+
+		public GenericCommand(Action execute)
+		{
+			this._execute = execute;
+		}
+
+		public bool CanExecute(object parameter)
+		{
+			return true;
+		}
+
+		public void Execute(object parameter)
+		{
+			this._execute();
+		}
+	}
+
+	public class GenericCommand<T> : ICommand
+	{
+		private readonly Action<T> _execute;
+
+		public event EventHandler CanExecuteChanged
+		{
+			add { }
+			remove { }
+		}
+
+		public GenericCommand(Action<T> execute)
+		{
+			this._execute = execute;
+		}
+
+		public bool CanExecute(object parameter)
+		{
+			return true;
+		}
+
+		public void Execute(object parameter)
+		{
+			this._execute((T)parameter);
+		}
+	}
+}
