@@ -22,7 +22,7 @@ namespace TACLibrary.Config
 			{
 				foreach (var p in element.Elements("Parameter"))
 				{
-					var parameter = p.Attribute("type").Value == "list" ? new TACAlgorithmParameter_List() : new TACAlgorithmParameter();
+					var parameter = (string)p.Attribute("type") == "list" ? new TACAlgorithmParameter_List() : new TACAlgorithmParameter();
 					parameter.Read(p);
 					setting.Parameters[parameter.Key] = parameter;
 				}

@@ -44,7 +44,7 @@ namespace TACResources.ViewModels
 				window.Width = this._size.Value.Width;
 				window.Height = this._size.Value.Height;
 			}
-			if (Application.Current != null && Application.Current.MainWindow != window)
+			if (Application.Current != null)
 			{
 				window.Owner = Application.Current.MainWindow;
 			}
