@@ -72,9 +72,10 @@ namespace TACLibrary
 		public List<TACArrayConfig> GetInstalledArrayConfigs()
 		{
 			var result = new List<TACArrayConfig>();
-			if (Directory.Exists(this.LibraryPath))
+			var libraryPath = this.LibraryPath;
+			if (Directory.Exists(libraryPath))
 			{
-				foreach (var file in Directory.GetFiles(this.LibraryPath, "*.tac_array_config"))
+				foreach (var file in Directory.GetFiles(libraryPath, "*.tac_array_config"))
 				{
 					result.Add(TACArrayConfig.Load(file));
 				}
@@ -84,11 +85,12 @@ namespace TACLibrary
 
 		public TACArrayConfig GetArrayConfig(string arrayType, bool loadUserSetting)
 		{
-			var path = Path.Combine(this.LibraryPath, arrayType + ".tac_array_config");
+			var libraryPath = this.LibraryPath;
+			var path = Path.Combine(libraryPath, arrayType + ".tac_array_config");
 			if (!File.Exists(path))
 				return null;
 			var config = TACArrayConfig.Load(path);
-			var userPath = Path.Combine(this.LibraryPath, arrayType + ".user.algorithm_setting");
+			var userPath = Path.Combine(libraryPath, arrayType + ".user.algorithm_setting");
 			if (loadUserSetting && File.Exists(userPath))
 			{
 				foreach (var p in TACAlgorithmSetting.Load(XElement.Load(userPath)).Parameters.Values)
