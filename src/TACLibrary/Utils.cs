@@ -26,7 +26,8 @@ namespace TACLibrary
 
 	public static class Utils
 	{
-		private static readonly byte[] _salt = Encoding.ASCII.GetBytes("TACPreferences");
+		private static readonly byte[] _cipherKey;
+		private static readonly byte[] _cipherIV;
 
 		private static readonly Dictionary<string, ChpFileType> _chpFileTypes = new Dictionary<string, ChpFileType>(StringComparer.OrdinalIgnoreCase)
 		{
@@ -63,14 +64,20 @@ namespace TACLibrary
 			}
 		}
 
+		static Utils()
+		{
+			using (var key = new Rfc2898DeriveBytes("TAC Library Downloader", Encoding.ASCII.GetBytes("TACPreferences"), 1000))
+			{
+				_cipherKey = key.GetBytes(32);
+				_cipherIV = key.GetBytes(16);
+			}
+		}
+
 		private static SymmetricAlgorithm CreateCipher()
 		{
 			var aes = Aes.Create();
-			using (var key = new Rfc2898DeriveBytes("TAC Library Downloader", _salt, 1000))
-			{
-				aes.Key = key.GetBytes(32);
-				aes.IV = key.GetBytes(16);
-			}
+			aes.Key = _cipherKey;
+			aes.IV = _cipherIV;
 			return aes;
 		}
 
