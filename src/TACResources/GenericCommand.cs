@@ -3,29 +3,11 @@ using System.Windows.Input;
 
 namespace TACResources
 {
-	public class GenericCommand : ICommand
+	public class GenericCommand : GenericCommand<object>
 	{
-		private readonly Action _execute;
-
-		public event EventHandler CanExecuteChanged
-		{
-			add { }
-			remove { }
-		}
-
 		public GenericCommand(Action execute)
+			: base(parameter => execute())
 		{
-			this._execute = execute;
-		}
-
-		public bool CanExecute(object parameter)
-		{
-			return true;
-		}
-
-		public void Execute(object parameter)
-		{
-			this._execute();
 		}
 	}
 
