@@ -133,7 +133,6 @@ namespace TACPreferences
 					{
 						this.IsDownloading = true;
 						vm.Download();
-						this.IsDownloading = false;
 					}
 				}
 			}
@@ -143,6 +142,7 @@ namespace TACPreferences
 			}
 			finally
 			{
+				this.IsDownloading = false;
 				this.LoadInstalledArrayTypes();
 			}
 		}
