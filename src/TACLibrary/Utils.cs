@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -26,8 +27,7 @@ namespace TACLibrary
 
 	public static class Utils
 	{
-		private static readonly byte[] _cipherKey;
-		private static readonly byte[] _cipherIV;
+		private static readonly Lazy<byte[]> _cipherKey = new Lazy<byte[]>(LoadCipherKey);
 
 		private static readonly Dictionary<string, ChpFileType> _chpFileTypes = new Dictionary<string, ChpFileType>(StringComparer.OrdinalIgnoreCase)
 		{
@@ -64,20 +64,25 @@ namespace TACLibrary
 			}
 		}
 
-		static Utils()
+		// A random key of the user's own, kept beside the settings, so that no two users share it.
+		private static byte[] LoadCipherKey()
 		{
-			using (var key = new Rfc2898DeriveBytes("TAC Library Downloader", Encoding.ASCII.GetBytes("TACPreferences"), 1000))
-			{
-				_cipherKey = key.GetBytes(32);
-				_cipherIV = key.GetBytes(16);
-			}
+			var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TAC", "TAC.key");
+			if (File.Exists(path))
+				return Convert.FromBase64String(File.ReadAllText(path));
+			var key = new byte[32];
+			using (var random = RandomNumberGenerator.Create())
+				random.GetBytes(key);
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			File.WriteAllText(path, Convert.ToBase64String(key));
+			return key;
 		}
 
+		// Aes.Create() gives a new random IV, which Encrypt stores in front of the value.
 		private static SymmetricAlgorithm CreateCipher()
 		{
 			var aes = Aes.Create();
-			aes.Key = _cipherKey;
-			aes.IV = _cipherIV;
+			aes.Key = _cipherKey.Value;
 			return aes;
 		}
 
@@ -89,7 +94,7 @@ namespace TACLibrary
 			using (var encryptor = aes.CreateEncryptor())
 			{
 				var bytes = Encoding.UTF8.GetBytes(text);
-				return Convert.ToBase64String(encryptor.TransformFinalBlock(bytes, 0, bytes.Length));
+				return Convert.ToBase64String(aes.IV.Concat(encryptor.TransformFinalBlock(bytes, 0, bytes.Length)).ToArray());
 			}
 		}
 
@@ -97,11 +102,12 @@ namespace TACLibrary
 		{
 			if (string.IsNullOrEmpty(text))
 				return text;
+			var bytes = Convert.FromBase64String(text);
 			using (var aes = CreateCipher())
-			using (var decryptor = aes.CreateDecryptor())
 			{
-				var bytes = Convert.FromBase64String(text);
-				return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(bytes, 0, bytes.Length));
+				aes.IV = bytes.Take(16).ToArray();
+				using (var decryptor = aes.CreateDecryptor())
+					return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(bytes, 16, bytes.Length - 16));
 			}
 		}
 

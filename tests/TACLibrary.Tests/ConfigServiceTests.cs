@@ -24,6 +24,7 @@ namespace TACLibrary.Tests
 			Assert.Equal("proxy.example", config.GetConfigValue("ProxyAddress", "Proxy"));
 			var stored = config.GetConfigValue("NetAffxPassword", "NetAffx");
 			Assert.NotEqual("secret", stored);
+			Assert.NotEqual(Utils.Encrypt("secret"), stored);
 			Assert.Equal("secret", Utils.Decrypt(stored));
 			var file = File.ReadAllText(Path.Combine(TestEnvironment.Folder, "TAC", "TAC.settings.xml"));
 			Assert.Contains("proxy.example", file);
