@@ -26,6 +26,11 @@ namespace TACLibrary
 			this._settings = File.Exists(this._filePath) ? XElement.Load(this._filePath) : new XElement("Settings");
 		}
 
+		internal string Folder
+		{
+			get { return this._folder; }
+		}
+
 		public string LibraryPath
 		{
 			get { return this.GetConfigValue("LibraryPath", "Library") ?? Path.Combine(this._folder, "Library"); }

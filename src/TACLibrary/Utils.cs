@@ -67,7 +67,7 @@ namespace TACLibrary
 		// A random key of the user's own, kept beside the settings, so that no two users share it.
 		private static byte[] LoadCipherKey()
 		{
-			var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TAC", "TAC.key");
+			var path = Path.Combine(ConfigService.Instance.Folder, "TAC.key");
 			if (File.Exists(path))
 				return Convert.FromBase64String(File.ReadAllText(path));
 			var key = new byte[32];
