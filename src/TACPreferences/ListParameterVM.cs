@@ -10,15 +10,15 @@ namespace TACPreferences
 	{
 		public List<Tuple<string, string>> Options { get; private set; }
 
-		private Tuple<string, string> _selectedoption;
+		private Tuple<string, string> _selectedOption;
 		public Tuple<string, string> SelectedOption
 		{
-			get { return this._selectedoption; }
+			get { return this._selectedOption; }
 			set
 			{
-				if (this._selectedoption == value)
+				if (this._selectedOption == value)
 					return;
-				this._selectedoption = value;
+				this._selectedOption = value;
 				this.OnPropertyChanged("SelectedOption");
 				var error = this.OnVerify();
 				if (this.Error != error)
