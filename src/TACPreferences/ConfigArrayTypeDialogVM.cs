@@ -233,9 +233,7 @@ namespace TACPreferences
 
 		protected override FrameworkElement CreateNewView()
 		{
-			return new ConfigArrayTypeDialog()
-			{
-			};
+			return new ConfigArrayTypeDialog();
 		}
 
 		#endregion
